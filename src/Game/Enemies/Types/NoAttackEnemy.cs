@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace Game.Enemies.Types
+{
+    public class NoAttackEnemy : EnemyEntity
+    {
+        protected override void OrderBehavior()
+        {
+        }
+
+        protected override void ChaosBehavior()
+        {
+            
+        }
+    }
+}

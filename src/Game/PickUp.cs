@@ -1,0 +1,10 @@
+namespace Game {
+    public enum PickUp {
+        None,
+        Laser,
+        Shockwave,
+        AttackUp,
+        ShieldUp,
+        HealthUp
+    }
+}

@@ -1,0 +1,19 @@
+using Game.Abilities;
+using Game.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.VFX;
+
+namespace Game.Testing
+{
+    public class DummyHealthSystem : HealthSystem
+    {
+        public VisualEffect deathFX;
+        public override void Die()
+        {
+            Debug.Log("Dummy killed! Respawning...");
+            deathFX.Play();
+            currentHealth = maxHealth;
+        }
+    }
+}
