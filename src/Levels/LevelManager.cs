@@ -146,6 +146,25 @@ namespace Levels
             }
         }
 
+        // Start is called before the first frame update
+        void Start()
+        {
+            if (LevelInfoHolder.instance)
+            {
+                levels = LevelInfoHolder.instance.levels;
+            }
+
+            GenerateFloor();
+
+            int level = SettingsManager.instance ? SettingsManager.instance.levelIndex : 0;
+            if (level == IngameUIHandler.inst.tutorialLevelIndex)
+            {
+                StateManager.inst.Pause();
+            }
+
+            StartLevel(level);
+        }
+
         // Update is called once per frame
         void Update()
         {

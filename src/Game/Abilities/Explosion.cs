@@ -75,7 +75,7 @@ namespace Game.Abilities
 
         private void OnTriggerEnter(Collider other)
         {
-            if (other.GetComponent<HealthSystem>() is var h)
+            if (other.GetComponent<HealthSystem>() is HealthSystem h)
             {
                 h.DealDamage(_settings.damage);
             }

@@ -111,7 +111,7 @@ namespace Game.Player
         {
             if (!_controlsSet)
             {
-                SetControlScheme("wasd_mouse");
+                SetControlScheme(SettingsManager.instance ? SettingsManager.instance.bindingGroup : "wasd_mouse");
             }
 
             _camera = Camera.main;

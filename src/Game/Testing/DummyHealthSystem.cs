@@ -1,5 +1,4 @@
 using Game.Abilities;
-using Game.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.VFX;

@@ -9,7 +9,7 @@ namespace Game.Testing
         public float spawnDelay = 2;
         public List<Vector3> spawnPositions = new List<Vector3>();
         public List<Transform> instances = new List<Transform>();
-        public PickUp forcedPickUp = null;
+        public PickUp forcedPickUp = PickUp.None;
         
         private float timer = 0;
 
