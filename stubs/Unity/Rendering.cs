@@ -4,14 +4,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Draws nothing; keeps its materials and its enabled flag.</summary>
+    /// <summary>Draws nothing; keeps its material and its enabled flag.</summary>
     public class Renderer : Component
     {
         [SerializeField] private bool _enabled = true;
-        [SerializeField] private Material[] _sharedMaterials = new Material[0];
 
-        // The materials this renderer made for itself (not copied by Instantiate, so a clone makes its own).
-        private Material[] _ownMaterials;
+        // This renderer's own material, made on first access (not copied by Instantiate, so a clone makes its own).
+        private Material _material;
 
         public bool enabled
         {
@@ -19,77 +18,9 @@ namespace UnityEngine
             set { _enabled = value; }
         }
 
-        /// <summary>The first shared material; set by the host when building a scene.</summary>
-        public Material sharedMaterial
-        {
-            get { return _sharedMaterials.Length > 0 ? _sharedMaterials[0] : null; }
-            set
-            {
-                if (_sharedMaterials.Length == 0)
-                {
-                    _sharedMaterials = new Material[1];
-                }
-                _sharedMaterials[0] = value;
-            }
-        }
+        public Material material => _material ??= new Material();
 
-        /// <summary>All shared materials; set by the host when building a scene.</summary>
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])_sharedMaterials.Clone(); }
-            set { _sharedMaterials = value == null ? new Material[0] : (Material[])value.Clone(); }
-        }
-
-        /// <summary>This renderer's own copy of its first material, made on first access.</summary>
-        public Material material
-        {
-            get
-            {
-                if (_sharedMaterials.Length == 0)
-                {
-                    _sharedMaterials = new Material[1];
-                }
-                return OwnMaterial(0);
-            }
-        }
-
-        /// <summary>This renderer's own copies of all its materials, made on first access.</summary>
-        public Material[] materials
-        {
-            get
-            {
-                Material[] result = new Material[_sharedMaterials.Length];
-                for (int i = 0; i < result.Length; i++)
-                {
-                    result[i] = OwnMaterial(i);
-                }
-                return result;
-            }
-        }
-
-        private Material OwnMaterial(int index)
-        {
-            if (_ownMaterials == null || _ownMaterials.Length != _sharedMaterials.Length)
-            {
-                Material[] grown = new Material[_sharedMaterials.Length];
-                if (_ownMaterials != null)
-                {
-                    Array.Copy(_ownMaterials, grown, Math.Min(_ownMaterials.Length, grown.Length));
-                }
-                _ownMaterials = grown;
-            }
-
-            Material shared = _sharedMaterials[index];
-            Material own = _ownMaterials[index];
-            if (own == null || !ReferenceEquals(own, shared))
-            {
-                own = shared != null ? new Material(shared) : new Material();
-                own.name = (shared != null ? shared.name : "Default-Material") + " (Instance)";
-                _ownMaterials[index] = own;
-                _sharedMaterials[index] = own;
-            }
-            return own;
-        }
+        public Material[] materials => new[] { material };
     }
 
     /// <summary>The renderer of a particle system.</summary>
@@ -108,25 +39,6 @@ namespace UnityEngine
         public Material()
         {
             _colors[ColorName] = Color.white;
-        }
-
-        /// <summary>A copy of <paramref name="source"/> with its name and values.</summary>
-        public Material(Material source)
-        {
-            if (source == null)
-            {
-                _colors[ColorName] = Color.white;
-                return;
-            }
-            name = source.name;
-            foreach (KeyValuePair<string, Color> pair in source._colors)
-            {
-                _colors[pair.Key] = pair.Value;
-            }
-            foreach (KeyValuePair<string, float> pair in source._floats)
-            {
-                _floats[pair.Key] = pair.Value;
-            }
         }
 
         public Color color
@@ -358,10 +270,6 @@ namespace UnityEngine
         /// <summary>A texture of the given size, every pixel default(Color).</summary>
         public Texture2D(int width, int height)
         {
-            if (width <= 0 || height <= 0)
-            {
-                throw new ArgumentException("Texture size must be positive.");
-            }
             this.width = width;
             this.height = height;
             _pixels = new Color[width * height];
@@ -383,10 +291,6 @@ namespace UnityEngine
             x = x < 0 ? 0 : (x >= width ? width - 1 : x);
             y = y < 0 ? 0 : (y >= height ? height - 1 : y);
             return _pixels[y * width + x];
-        }
-
-        public void Apply()
-        {
         }
 
         /// <summary>
