@@ -777,7 +777,7 @@ namespace Levels
 
             currentWave++;
 
-            if (currentWave < levels[currentLevel].waves.Count - 1)
+            if (currentWave < levels[currentLevel].waves.Count)
             {
                 float delay = levels[currentLevel].waveDelay == 0 ? defaultWaveDelay : levels[currentLevel].waveDelay;
                 yield return new WaitForSeconds(delay);
