@@ -61,7 +61,7 @@ namespace Tests
             LevelManager lm = Open(1);
             LevelManager.SetDifficulty(1);
             PlayerEntity.inst.DisableCollisions();
-            Assert.Equal(new float[] { -1, 1, -1, 1, 0 }, lm.enemyInstances.Select(e => Mathf.Round(e.transform.position.x)));
+            Assert.Equal(new float[] { -1, 1, -1, 1, 0 }, lm.enemyInstances.Select(e => MathF.Round(e.transform.position.x)));
             Assert.InRange(lm.enemyInstances[4].transform.position.z, -15.5f, -14.5f);
             Assert.Equal(6, lm.enemyInstances[0].GetComponent<HealthSystem>().maxHealth);
             int[] alive = { 0, 9, 20, 31 };
@@ -85,10 +85,11 @@ namespace Tests
         {
             LevelManager lm = Open(1);
             Slider bar = GameObject.Find("ProgressBar").GetComponent<Slider>();
+            HealthSystem runner = lm.enemyInstances[0].GetComponent<HealthSystem>();
+            int hp = runner.currentHealth;
+            runner.DealDamage(hp);
             lm.currentWave = 2;
-            lm.killCount = 9;
-            lm.remainingEnemyHP = 105;
-            float[] expected = { 0.5f, 9 / 45f, 0.25f };
+            float[] expected = { 0.5f, 1f / lm.totalEnemyCount, (float)hp / lm.totalEnemyHP };
             for (int m = 0; m < 3; m++)
             {
                 lm.progressionCounterMode = (LevelManager.ProgressionCounterMode)m;

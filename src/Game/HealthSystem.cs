@@ -1,4 +1,6 @@
 using System;
+using Game.Enemies.Types;
+using Levels;
 using UnityEngine;
 
 namespace Game
@@ -34,6 +36,16 @@ namespace Game
             }
 
             bool wasAlive = currentHealth > 0;
+
+            // Enemies of the level count towards its progression
+            if (wasAlive && LevelManager.inst && GetComponent<EnemyEntity>() is EnemyEntity enemy && !enemy.isAdd)
+            {
+                LevelManager.inst.remainingEnemyHP -= Mathf.Min(damage, currentHealth);
+                if (damage >= currentHealth)
+                {
+                    LevelManager.inst.killCount++;
+                }
+            }
 
             currentHealth -= damage;
             onTakeDamage?.Invoke(maxHealth, currentHealth);
