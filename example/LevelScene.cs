@@ -86,6 +86,7 @@ namespace Example
             levelManager.floorSize = new Vector2Int(FloorTiles, FloorTiles);
             levelManager.floorTileSize = new Vector2(TileSize, TileSize);
             levelManager.levels = LevelData.Build();
+            levelManager.enrageThreshold = 0.25f;
 
             StateManager stateManager = Make("StateManager").AddComponent<StateManager>();
             Set(stateManager, "_transitionTex", TransitionMap(true));

@@ -170,7 +170,9 @@ namespace Example
         {
             GameObject go = Enemy<LaserEnemy>("LaserEnemy", 6, 1.5f);
             LaserEnemy le = go.GetComponent<LaserEnemy>();
-            Set(le, "laserSettings", LaserSettings(Player, 4, 12, 1.5f));
+            Laser.LaserSettings settings = LaserSettings(Player, 4, 12, 1.5f);
+            settings.width = 1.5f;
+            Set(Set(le, "laserSettings", settings), "noChaosMovement", true);
             le.orderModel = Make("OrderModel", go.transform).transform;
             le.chaosHolder = Make("ChaosHolder", go.transform).transform;
             le.chaosCore = Make("ChaosCore", le.chaosHolder).AddComponent<Light>();
@@ -210,7 +212,7 @@ namespace Example
             go.GetComponent<BoxCollider>().size = new Vector3(3, 1, 3);
             Set(go.AddComponent<Boss1Movement>(), "_anchorPosition", new Vector3(0, 0, 10));
             boss.shieldInstantiate = new AbilityUtility.InstantiateSettings { prefab = fullShield };
-            boss.shieldSettings = new FullShield.ShieldSettings { radius = 5, activeTime = 0 };
+            boss.shieldSettings = new FullShield.ShieldSettings { radius = 5, activeTime = 10 };
             Set(boss, "_addsPackOrder", Adds(0));
             Set(boss, "_addsPackChaos", Adds(4));
             Set(boss, "bulletInstantiate", new AbilityUtility.InstantiateSettings { distanceToShooter = 2.5f, prefab = bullet });

@@ -70,6 +70,7 @@ namespace UnityEngine
             {
                 _fixedAccumulator -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
+                RunStarts();
                 Send("FixedUpdate");
                 Physics.Step(Time.fixedDeltaTime);
                 RunStarts();
