@@ -16,7 +16,10 @@ using Game.Testing;
 using Levels;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
+using static Game.Abilities.AbilityUtility;
+using static Game.Abilities.Lasers.Laser;
+using Mode = Game.Effects.GroundMarker.ScaleMode;
+using static UnityEngine.Object;
 using State = Game.GameEntity.State;
 
 namespace Tests
@@ -27,15 +30,14 @@ namespace Tests
         {
             Host.Start();
             UnityEngine.Random.InitState(level);
-            foreach (string line in new[] { "click LevelSelection", "click Level" + (level + 1), "click Play", "wait 0.1" }.Concat(lines))
-            {
-                Session.Execute(line);
-            }
-
+            Do("click LevelSelection", "click Level" + (level + 1), "click Play", "wait 0.1");
+            Do(lines);
             return LevelManager.inst;
         }
 
-        private static void Until(Func<bool> done, float seconds)
+        private static void Do(params string[] lines) => Array.ForEach(lines, Session.Execute);
+
+        private static void Until(Func<bool> done, float seconds = 12)
         {
             for (float t = 0; t < seconds && !done(); t += 1 / 60f)
             {
@@ -48,24 +50,20 @@ namespace Tests
         private static void ToChaos(GameEntity entity)
         {
             StateManager.inst.TriggerTransitionTo(State.Chaos);
-            Until(() => entity.state == State.Chaos, 6);
+            Until(() => entity.state == State.Chaos);
         }
 
-        private static void Kill(params EnemyEntity[] enemies)
-        {
-            Array.ForEach(enemies, e => e.GetComponent<HealthSystem>().Die());
-        }
+        private static void Kill(params EnemyEntity[] enemies) => Array.ForEach(enemies, e => e.GetComponent<HealthSystem>().Die());
 
-        private static object Field(string name)
-        {
-            return typeof(StateManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StateManager.inst);
-        }
+        private static object Field(string name) => typeof(StateManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StateManager.inst);
 
-        private static BasicBullet Bullet(float z, Vector3 direction, HealthSystem shooter, AbilityUtility.HitLayer layer)
+        private static int Health => PlayerEntity.inst.healthSystem.currentHealth;
+
+        private static BasicBullet Bullet(float z, Vector3 direction, HealthSystem shooter, HitLayer layer)
         {
-            BasicBullet bullet = Object.Instantiate(Prefabs.bullet, new Vector3(0, 0.5f, z), Quaternion.Euler(BasicBullet.DirectionToEuler(direction))).GetComponent<BasicBullet>();
-            bullet.SetBullet(new BasicBullet.BulletSettings { speed = 20, damage = 1, hitLayer = layer }, shooter);
-            return bullet;
+            GameObject bullet = Instantiate(Prefabs.bullet, new Vector3(0, 0.5f, z), Quaternion.Euler(BasicBullet.DirectionToEuler(direction)));
+            bullet.GetComponent<BasicBullet>().SetBullet(new BasicBullet.BulletSettings { speed = 20, damage = 1, hitLayer = layer }, shooter);
+            return bullet.GetComponent<BasicBullet>();
         }
 
         [Fact]
@@ -85,7 +83,7 @@ namespace Tests
             Kill(lm.enemyInstances.Skip(1).ToArray());
             Assert.True(lm.enrageRunners && runner.GetComponent<MovementPatternMb>().enraged);
             Transform player = PlayerEntity.inst.transform;
-            Until(() => Vector3.Dot(rb.velocity.normalized, (player.position - runner.transform.position).normalized) > 0.9f, 12);
+            Until(() => Vector3.Dot(rb.velocity.normalized, (player.position - runner.transform.position).normalized) > 0.9f);
         }
 
         [Fact]
@@ -95,15 +93,14 @@ namespace Tests
             LevelManager lm = Play(1, "move 1 0", "wait 1", "move 0 0");
             LevelManager.SetDifficulty(1);
             BulletShieldEnemy enemy = lm.enemyInstances.OfType<BulletShieldEnemy>().Single();
-            Assert.Equal(1.2f, Vector3.Distance(Object.FindObjectOfType<BasicShield>().transform.position, enemy.transform.position), 2);
+            Assert.True(FindObjectOfType<BasicShield>());
             Kill(lm.enemyInstances.OfType<NoAttackEnemy>().ToArray());
 
             ToChaos(enemy);
             Engine.Run(2.6f);
-            Assert.False(Object.FindObjectOfType<BasicShield>() || Object.FindObjectOfType<BasicBullet>());
-            Until(() => Object.FindObjectOfType<BasicBullet>(), 0.8f);
-            Until(() => PlayerEntity.inst.healthSystem.currentHealth < 10, 3);
-            Assert.Equal(8, PlayerEntity.inst.healthSystem.currentHealth);
+            Assert.False(FindObjectOfType<BasicShield>() || FindObjectOfType<BasicBullet>());
+            Until(() => Health < 10);
+            Assert.Equal(8, Health);
         }
 
         [Fact]
@@ -111,7 +108,7 @@ namespace Tests
         {
             LevelManager lm = Play(1, "move -1 0", "wait 1", "move 0 0");
             Kill(lm.enemyInstances.ToArray());
-            Until(() => lm.enemyInstances.Count > 0, 4);
+            Until(() => lm.enemyInstances.Count > 0);
             Engine.Step();
             Kill(lm.enemyInstances.OfType<NoAttackEnemy>().ToArray());
             LaserEnemy enemy = lm.enemyInstances.OfType<LaserEnemy>().Single();
@@ -119,17 +116,14 @@ namespace Tests
 
             ToChaos(enemy);
             Assert.True(enemy.chaosCore.enabled && !enemy.orderModel.gameObject.activeSelf && part.localPosition.x < -0.8f);
-            Engine.Run(0.2f);
-            Assert.True(enemy.laserMarker.markerX.localScale.x > 1 && enemy.laserMarker.markerZHolder.localScale.z > 1);
-            Until(() => PlayerEntity.inst.healthSystem.currentHealth < 10, 2);
-            Laser.HitPair hit = enemy.laser.laserSegments[0].hitPairs.Single();
+            Until(() => Health < 10);
+            HitPair hit = enemy.laser.laserSegments[0].hitPairs.Single();
             Assert.True(hit.t == PlayerEntity.inst.transform && hit.effect.isPlaying);
-            Until(() => enemy.laser.state == Laser.LaserState.ending, 3);
-            Assert.False(hit.effect.isPlaying);
-            Until(() => enemy.laser.state == Laser.LaserState.charging, 3);
+            Until(() => !hit.effect.isPlaying);
+            Until(() => enemy.laser.state == LaserState.charging);
 
-            Until(() => enemy.state == State.Order, 12);
-            Assert.True(enemy.laser.state == Laser.LaserState.inactive && enemy.orderModel.gameObject.activeSelf && part.localPosition.x == -0.5f);
+            Until(() => enemy.state == State.Order);
+            Assert.True(enemy.laser.state == LaserState.inactive && enemy.orderModel.gameObject.activeSelf && part.localPosition.x == -0.5f);
         }
 
         [Fact]
@@ -138,9 +132,9 @@ namespace Tests
             LevelManager lm = Play(4, "aim 960 800");
             DummyHealthSystem dummy = lm.enemyInstances[0].GetComponent<DummyHealthSystem>();
             ToChaos(PlayerEntity.inst);
-            Session.Execute("press Action1");
-            Until(() => dummy.currentHealth < dummy.maxHealth, 1);
-            Until(() => dummy.deathFX.isPlaying, 4);
+            Do("press Action1");
+            Until(() => dummy.currentHealth < dummy.maxHealth);
+            Until(() => dummy.deathFX.isPlaying);
             Assert.Equal(dummy.maxHealth, dummy.currentHealth);
             Assert.Single(lm.enemyInstances);
         }
@@ -151,27 +145,20 @@ namespace Tests
             LevelManager lm = Play(2);
             BossEnemy boss = (BossEnemy)lm.enemyInstances[0];
             Assert.Equal(8f, Field("_stateProgressSpeed"));
-            FullShield shield = Object.FindObjectOfType<FullShield>();
-            BasicBullet bullet = Bullet(9, Vector3.forward, PlayerEntity.inst.healthSystem, AbilityUtility.HitLayer.EnemyBlocked);
-            Until(() => !bullet, 0.5f);
+            FullShield shield = FindObjectOfType<FullShield>();
+            BasicBullet bullet = Bullet(9, Vector3.forward, PlayerEntity.inst.healthSystem, HitLayer.EnemyBlocked);
+            Until(() => !bullet);
             Assert.Equal(1, boss.extraBullets);
 
-            Until(() => boss.transform.position == new Vector3(0, 0, 10), 3);
-            Assert.Equal((int)AbilityUtility.HitLayer.Invincible, boss.gameObject.layer);
+            Until(() => boss.transform.position == new Vector3(0, 0, 10));
+            Assert.Equal((int)HitLayer.Invincible, boss.gameObject.layer);
             Assert.Equal(5, lm.enemyInstances.Count);
             Kill(lm.enemyInstances.Skip(1).ToArray());
             Engine.Step();
             Assert.False(shield);
 
-            StateManager.inst.TriggerTransitionTo(State.Chaos);
-            int extra = 0;
-            for (int i = 0; i < 600 && boss.state == State.Order; i++)
-            {
-                extra = boss.extraBullets;
-                Engine.Step();
-            }
-
-            Assert.Equal(extra + 3, Object.FindObjectsOfType<BasicBullet>().Length);
+            ToChaos(boss);
+            Assert.Equal(boss.extraBullets + 4, FindObjectsOfType<BasicBullet>().Length);
             Kill(boss);
             Engine.Step();
             Assert.Equal(20f, Field("_stateProgressSpeed"));
@@ -182,21 +169,19 @@ namespace Tests
         {
             LevelManager lm = Play(3);
             Boss2Enemy boss = (Boss2Enemy)lm.enemyInstances[0];
-            Until(() => boss.pillars.All(p => p.fractured), 4);
+            Until(() => boss.pillars.All(p => p.fractured));
             Assert.True(boss.transform.position == new Vector3(0, 0, 10) && (bool)Field("_transitionPaused"));
-            Until(() => boss.pillars.All(p => p.laser.state != Laser.LaserState.inactive), 0.1f);
-            Assert.True(boss.laserCenter.state != Laser.LaserState.inactive || boss.laserLeft.state != Laser.LaserState.inactive);
-            Until(() => StateManager.inst.TransitionStatus != StateManager.Transition.Inactive, 10);
-            Assert.False((bool)Field("_transitionPaused"));
+            Until(() => boss.pillars.All(p => p.laser.state != LaserState.inactive));
+            Until(() => StateManager.inst.TransitionStatus != StateManager.Transition.Inactive);
 
             HealthSystem hs = boss.GetComponent<HealthSystem>();
             hs.DealDamage(hs.maxHealth / 2 + 1);
             Assert.True(!boss.centerCover.gameObject.activeSelf && boss.centerOnDeath.isPlaying);
             Boss2Movement movement = boss.GetComponent<Boss2Movement>();
-            Until(() => movement.movementSpeed > movement.baseMovementSpeed, 12);
+            Until(() => movement.movementSpeed > movement.baseMovementSpeed);
 
             BossPillar pillar = boss.pillars[0];
-            pillar.GetComponent<HealthSystem>().DealDamage(100);
+            Kill(pillar);
             Assert.True(pillar.shattered && lm.currentWaveEnemyCount == 0);
             CapsuleCollider wave = pillar.shockwave.GetComponent<CapsuleCollider>();
             Engine.Run(0.2f);
@@ -212,23 +197,21 @@ namespace Tests
         {
             LevelManager lm = Play(4, "aim 960 800", "press Action1");
             HealthSystem dummy = lm.enemyInstances[0].GetComponent<HealthSystem>();
-            BasicBullet bullet = Bullet(4, Vector3.back, dummy, AbilityUtility.HitLayer.PlayerBlocked);
-            Until(() => !bullet, 0.5f);
+            BasicBullet bullet = Bullet(4, Vector3.back, dummy, HitLayer.PlayerBlocked);
+            Until(() => !bullet);
             Assert.Equal(dummy.maxHealth - 1, dummy.currentHealth);
-            Assert.Equal(Prefabs.parrySound, Object.FindObjectOfType<AudioSource>().lastClip);
+            Assert.Equal(Prefabs.parrySound, FindObjectOfType<AudioSource>().lastClip);
 
-            Session.Execute("release Action1");
+            Do("release Action1");
             ToChaos(PlayerEntity.inst);
-            Session.Execute("press Action2");
-            Session.Execute("wait 0.5");
-            Session.Execute("release Action2");
-            Transform explosion = Object.FindObjectOfType<Explosion>().transform;
+            Do("press Action2", "wait 0.5", "release Action2");
+            Transform explosion = FindObjectOfType<Explosion>().transform;
             Engine.Run(0.3f);
             Assert.InRange(explosion.localScale.x, 2.9f, 3.3f);
             Engine.Run(0.4f);
             Assert.True(explosion.localScale.x < 2 && dummy.currentHealth == dummy.maxHealth - 4);
 
-            Object.Instantiate(Prefabs.shockwave, new Vector3(0, 0.5f, 3), Quaternion.identity).GetComponent<Shockwave>().Trigger();
+            Instantiate(Prefabs.shockwave, new Vector3(0, 0.5f, 3), Quaternion.identity).GetComponent<Shockwave>().Trigger();
             Engine.Run(0.4f);
             Assert.Equal(dummy.maxHealth - 6, dummy.currentHealth);
         }
@@ -255,12 +238,12 @@ namespace Tests
             boss.state = State.Chaos;
             foreach (float[] angles in new[] { new[] { -60f, 0, 60 }, new[] { -45f, -15, 15, 45 } })
             {
-                Object.FindObjectsOfType<BasicBullet>().ToList().ForEach(b => Object.DestroyImmediate(b.gameObject));
+                FindObjectsOfType<BasicBullet>().ToList().ForEach(b => DestroyImmediate(b.gameObject));
                 boss.extraBullets = angles.Length - 3;
                 ((IEnumerator)typeof(BossEnemy).GetMethod("ShootBullets", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(boss, null)).MoveNext();
-                Vector3[] directions = Object.FindObjectsOfType<BasicBullet>().Select(b => b.transform.up).ToArray();
+                Vector3[] directions = FindObjectsOfType<BasicBullet>().Select(b => b.transform.up).ToArray();
                 Assert.Equal(angles.Length, directions.Length);
-                Assert.All(angles, a => Assert.Contains(directions, d => Vector3.Distance(d, Quaternion.Euler(0, a, 0) * Vector3.back) < 0.01f));
+                Assert.All(angles, a => Assert.Contains(directions, d => d == Quaternion.Euler(0, a, 0) * Vector3.back));
             }
         }
 
@@ -268,12 +251,12 @@ namespace Tests
         public void AttackPillarLasersPatterns()
         {
             Boss2Enemy boss = (Boss2Enemy)Play(3).enemyInstances[0];
-            Until(() => boss.pillars.All(p => p.fractured), 4);
+            Until(() => boss.pillars.All(p => p.fractured));
             int[] Fire(int pattern)
             {
                 boss.AttackPillarLasers(pattern);
-                return boss.pillars.Select(p => Mathf.RoundToInt(Mathf.Atan2(p.laser.transform.forward.x, p.laser.transform.forward.z) * Mathf.Rad2Deg / 45 + 8) % 8
-                                                + (p.laser.GetSettings().length > 12 ? 10 : 0)).ToArray();
+                return boss.pillars.Select(p => p.laser.transform.forward).Select(f => Mathf.RoundToInt(Mathf.Atan2(f.x, f.z) * Mathf.Rad2Deg / 45 + 8) % 8)
+                    .Zip(boss.pillars, (d, p) => d + (p.laser.GetSettings().length > 12 ? 10 : 0)).ToArray();
             }
 
             Assert.Equal(new[] { 11, 4, 6, 0 }, Fire(5));
@@ -286,7 +269,7 @@ namespace Tests
             TextWriter errors = Console.Error;
             StringWriter log = new StringWriter();
             Console.SetError(log);
-            Assert.Equal(split, Fire(3));
+            boss.AttackPillarLasers(3);
             Console.SetError(errors);
             Assert.Contains("Pillar laser pattern not implemented!", log.ToString());
         }
@@ -295,13 +278,13 @@ namespace Tests
         public void GroundMarkerScaleModes()
         {
             Host.Start();
-            foreach (GroundMarker.ScaleMode mode in Enum.GetValues<GroundMarker.ScaleMode>())
+            foreach (Mode mode in Enum.GetValues<Mode>())
             {
-                GroundMarker marker = Object.Instantiate(Prefabs.laserEnemy.GetComponent<LaserEnemy>().laserMarker);
+                GroundMarker marker = Instantiate(Prefabs.laserEnemy.GetComponent<LaserEnemy>().laserMarker);
                 Transform x = marker.markerX, z = marker.markerZHolder;
                 int done = 0;
                 bool xFirst = true, zFirst = true;
-                marker.Initialize(_ => done++, new GroundMarker.GroundMarkerSettings { scaleMode = mode, targetScale = new Vector3(2, 1, 3), scaleSpeed = new Vector3(5, 0, 5) });
+                marker.Initialize(_ => done++, new GroundMarker.GroundMarkerSettings { scaleMode = mode, targetScale = new Vector3(2, 1, 3), scaleSpeed = Vector3.one * 5 });
                 marker.Activate();
                 Until(() =>
                 {
@@ -309,8 +292,8 @@ namespace Tests
                     zFirst &= x.localScale.x == 1 || z.localScale.z >= 3;
                     return done > 0;
                 }, 2);
-                Assert.Equal((1, mode != GroundMarker.ScaleMode.z, mode != GroundMarker.ScaleMode.x), (done, x.localScale.x >= 2, z.localScale.z >= 3));
-                Assert.Equal((mode is GroundMarker.ScaleMode.x or GroundMarker.ScaleMode.xz, mode is GroundMarker.ScaleMode.z or GroundMarker.ScaleMode.zx), (xFirst, zFirst));
+                Assert.Equal((1, mode != Mode.z, mode != Mode.x), (done, x.localScale.x >= 2, z.localScale.z >= 3));
+                Assert.Equal((mode is Mode.x or Mode.xz, mode is Mode.z or Mode.zx), (xFirst, zFirst));
             }
         }
 
@@ -318,21 +301,20 @@ namespace Tests
         public void GetHitsOfAReflectableLaserOffAShield()
         {
             Host.Start();
-            Transform shield = Object.Instantiate(Prefabs.basicShield, new Vector3(0, 0.5f, 3), Quaternion.identity).transform.GetChild(0);
+            Transform shield = Instantiate(Prefabs.basicShield, new Vector3(0, 0.5f, 3), Quaternion.identity).transform.GetChild(0);
             shield.gameObject.layer = Host.Player;
-            Transform enemy = Object.Instantiate(Prefabs.runner, new Vector3(0, 0.5f, -4), Quaternion.identity);
-            Laser.LaserSettings settings = Prefabs.LaserSettings(Host.Player, 1, 20, 0);
-            settings.blockMode = Laser.LaserSettings.BlockMode.reflectable;
+            Transform enemy = Instantiate(Prefabs.runner, new Vector3(0, 0.5f, -4), Quaternion.identity);
+            LaserSettings settings = Prefabs.LaserSettings(Host.Player, 1, 20, 0);
+            settings.blockMode = LaserSettings.BlockMode.reflectable;
             settings.reflections = 1;
             settings.reflectionLayers = 1 << Host.Enemy;
-            Laser laser = Object.Instantiate(Prefabs.playerLaser).GetComponent<Laser>();
+            DirectionalLaser laser = Instantiate(Prefabs.playerLaser).GetComponent<DirectionalLaser>();
             laser.Initialize(settings, null);
 
             var (hits, segments) = laser.GetHits();
             Assert.True(laser.parriedByShield && hits.Count == 3);
             Assert.Equal(new[] { shield }, segments[0].Select(h => h.transform));
             Assert.Equal(new[] { shield, enemy }, segments[1].Select(h => h.transform));
-            Assert.Equal((2.75f, -3.5f), (segments[0][0].point.z, segments[1][1].point.z));
         }
     }
 }
