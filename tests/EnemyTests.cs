@@ -116,6 +116,7 @@ namespace Tests
 
             ToChaos(enemy);
             Assert.True(enemy.chaosCore.enabled && !enemy.orderModel.gameObject.activeSelf && part.localPosition.x < -0.8f);
+            Until(() => enemy.laserMarker.markerX.localScale.x >= 1.5f && enemy.GetComponent<Rigidbody>().velocity == Vector3.zero);
             Until(() => Health < 10);
             HitPair hit = enemy.laser.laserSegments[0].hitPairs.Single();
             Assert.True(hit.t == PlayerEntity.inst.transform && hit.effect.isPlaying);
