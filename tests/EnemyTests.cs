@@ -256,7 +256,7 @@ namespace Tests
             int[] Fire(int pattern)
             {
                 boss.AttackPillarLasers(pattern);
-                return boss.pillars.Select(p => p.laser.transform.forward).Select(f => Mathf.RoundToInt(Mathf.Atan2(f.x, f.z) * Mathf.Rad2Deg / 45 + 8) % 8)
+                return boss.pillars.Select(p => p.laser.transform.forward).Select(f => Mathf.RoundToInt(MathF.Atan2(f.x, f.z) * (180 / MathF.PI) / 45 + 8) % 8)
                     .Zip(boss.pillars, (d, p) => d + (p.laser.GetSettings().length > 12 ? 10 : 0)).ToArray();
             }
 

@@ -296,6 +296,27 @@ namespace UnityEngine
         {
             return new Vector3(a.x / d, a.y / d, a.z / d);
         }
+
+        /// <summary>Approximate equality: squared distance below 1e-10.</summary>
+        public static bool operator ==(Vector3 a, Vector3 b)
+        {
+            return (a - b).sqrMagnitude < 1e-10f;
+        }
+
+        public static bool operator !=(Vector3 a, Vector3 b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(x, y, z);
+        }
     }
 
     /// <summary>Four floats, e.g. shader parameters.</summary>
@@ -671,6 +692,14 @@ namespace UnityEngine
                 }
                 // Reversed bounds: still min included, max excluded, i.e. (max, min].
                 return (int)(min - (long)(_generator.NextDouble() * ((long)min - max)));
+            }
+        }
+
+        public static void InitState(int seed)
+        {
+            lock (Gate)
+            {
+                _generator = new System.Random(seed);
             }
         }
 
