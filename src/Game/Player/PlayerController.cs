@@ -370,7 +370,7 @@ namespace Game.Player
             {
                 float oppositeDistance = 1f;
                 int i = 0;
-                while (i < 4 || boundsCollider.bounds.Contains(position))
+                while (i < 16)
                 {
                     // added shifts to make sure length has enough precision
                     oppositeDistance *= 0.5f;
@@ -385,6 +385,11 @@ namespace Game.Player
                     }
 
                     i++;
+                }
+
+                if (!boundsCollider.bounds.Contains(position))
+                {
+                    position -= oppositeDistance * direction;
                 }
             }
             
