@@ -52,12 +52,11 @@ namespace Tests
         }
 
         /// <summary> An enemy's bullet, as BulletShieldEnemy fires it, flying from 3 units ahead of the player at it. </summary>
-        private static GameObject EnemyBullet(HealthSystem shooter)
+        private static void EnemyBullet(HealthSystem shooter)
         {
             Transform player = PlayerEntity.inst.transform;
             GameObject bullet = Object.Instantiate(Prefabs.bullet, player.position + player.forward * 3, Quaternion.Euler(BasicBullet.DirectionToEuler(-player.forward)));
             bullet.GetComponent<BasicBullet>().SetBullet(new BasicBullet.BulletSettings { speed = 8, damage = 1, hitLayer = AbilityUtility.HitLayer.PlayerBlocked }, shooter);
-            return bullet;
         }
 
         [Fact]
