@@ -366,12 +366,6 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        /// <summary>The Euler angles in degrees, each in [0, 360), such that Euler(eulerAngles) is this rotation.</summary>
-        public Vector3 eulerAngles
-        {
-            get { return ToEulerDegrees(this); }
-        }
-
         public static Quaternion Normalize(Quaternion q)
         {
             double m = Math.Sqrt((double)q.x * q.x + (double)q.y * q.y + (double)q.z * q.z + (double)q.w * q.w);
@@ -554,49 +548,6 @@ namespace UnityEngine
             return Normalize(new Quaternion((float)qx, (float)qy, (float)qz, (float)qw));
         }
 
-        private static Vector3 ToEulerDegrees(Quaternion q)
-        {
-            q = Normalize(q);
-            double x = q.x, y = q.y, z = q.z, w = q.w;
-
-            // Elements of the rotation matrix R = Ry * Rx * Rz.
-            double m02 = 2.0 * (x * z + w * y);
-            double m12 = 2.0 * (y * z - w * x);
-            double m22 = 1.0 - 2.0 * (x * x + y * y);
-            double m10 = 2.0 * (x * y + w * z);
-            double m11 = 1.0 - 2.0 * (x * x + z * z);
-            double m00 = 1.0 - 2.0 * (y * y + z * z);
-            double m20 = 2.0 * (x * z - w * y);
-
-            double cosX = Math.Sqrt(m02 * m02 + m22 * m22);
-            double ex = Math.Atan2(-m12, cosX);
-            double ey;
-            double ez;
-            if (cosX > 1e-6)
-            {
-                ey = Math.Atan2(m02, m22);
-                ez = Math.Atan2(m10, m11);
-            }
-            else
-            {
-                // Gimbal lock: only y +/- z is determined; put it all in y.
-                ey = Math.Atan2(-m20, m00);
-                ez = 0.0;
-            }
-            return new Vector3(WrapDegrees(ex), WrapDegrees(ey), WrapDegrees(ez));
-        }
-
-        private static float WrapDegrees(double radians)
-        {
-            double d = radians * 180.0 / Math.PI;
-            d %= 360.0;
-            if (d < 0)
-            {
-                d += 360.0;
-            }
-            float f = (float)d;
-            return f >= 360f ? 0f : f;
-        }
 
         /// <summary>Hamilton product: applying the result means applying b first, then a.</summary>
         public static Quaternion operator *(Quaternion a, Quaternion b)

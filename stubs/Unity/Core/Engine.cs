@@ -11,7 +11,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float time { get; internal set; }
@@ -61,7 +60,6 @@ namespace UnityEngine
         public static void Step(float dt = 1f / 60f)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = dt;
             float scaled = dt * Time.timeScale;
 
             RunStarts();
@@ -81,7 +79,7 @@ namespace UnityEngine
             Send("Update");
             RunCoroutines();
             Send("LateUpdate");
-            FlushDestroy(scaled);
+            FlushDestroy();
             SceneManager.LoadPending();
         }
 
@@ -324,9 +322,9 @@ namespace UnityEngine
             try
             {
                 object result = method.Invoke(c, argument == null ? null : new[] { argument });
-                if (result is IEnumerator routine && c is MonoBehaviour mb)
+                if (result is IEnumerator routine)
                 {
-                    mb.StartCoroutine(routine);
+                    ((MonoBehaviour)c).StartCoroutine(routine);
                 }
             }
             catch (TargetInvocationException e)
@@ -509,7 +507,7 @@ namespace UnityEngine
             _destroyQueue.Add((obj, Time.time + t));
         }
 
-        private static void FlushDestroy(float scaled)
+        private static void FlushDestroy()
         {
             foreach ((Object obj, float time) entry in _destroyQueue.ToList())
             {

@@ -9,18 +9,11 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public bool isKinematic;
-        public bool useGravity;
 
         public Quaternion rotation
         {
             get => transform.rotation;
             set => transform.rotation = value;
-        }
-
-        public Vector3 position
-        {
-            get => transform.position;
-            set => transform.position = value;
         }
     }
 
@@ -128,11 +121,6 @@ namespace UnityEngine
         {
             _ignored[layer1, layer2] = ignore;
             _ignored[layer2, layer1] = ignore;
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return _ignored[layer1, layer2];
         }
 
         internal static void Reset()
