@@ -170,7 +170,10 @@ namespace Tests
         {
             LevelManager lm = Play(3);
             Boss2Enemy boss = (Boss2Enemy)lm.enemyInstances[0];
+            Boss2Movement movement = boss.GetComponent<Boss2Movement>();
+            movement.movementSpeed = 6000;
             Until(() => boss.pillars.All(p => p.fractured));
+            movement.movementSpeed = movement.baseMovementSpeed;
             Assert.True(boss.transform.position == new Vector3(0, 0, 10) && (bool)Field("_transitionPaused"));
             Until(() => boss.pillars.All(p => p.laser.state != LaserState.inactive));
             Until(() => StateManager.inst.TransitionStatus != StateManager.Transition.Inactive);
@@ -178,7 +181,6 @@ namespace Tests
             HealthSystem hs = boss.GetComponent<HealthSystem>();
             hs.DealDamage(hs.maxHealth / 2 + 1);
             Assert.True(!boss.centerCover.gameObject.activeSelf && boss.centerOnDeath.isPlaying);
-            Boss2Movement movement = boss.GetComponent<Boss2Movement>();
             Until(() => movement.movementSpeed > movement.baseMovementSpeed);
 
             BossPillar pillar = boss.pillars[0];
@@ -299,7 +301,7 @@ namespace Tests
         }
 
         [Fact]
-        public void GetHitsOfAReflectableLaserOffAShield()
+        public void GetHitsOfLasers()
         {
             Host.Start();
             Transform shield = Instantiate(Prefabs.basicShield, new Vector3(0, 0.5f, 3), Quaternion.identity).transform.GetChild(0);
@@ -316,6 +318,19 @@ namespace Tests
             Assert.True(laser.parriedByShield && hits.Count == 3);
             Assert.Equal(new[] { shield }, segments[0].Select(h => h.transform));
             Assert.Equal(new[] { shield, enemy }, segments[1].Select(h => h.transform));
+
+            Transform front = Instantiate(Prefabs.runner, new Vector3(0, 0.5f, 1.5f), Quaternion.identity);
+            front.gameObject.layer = Host.Player;
+            segments = laser.GetHits().Item2;
+            Assert.Equal(new[] { front, shield }, segments[0].Select(h => h.transform));
+            Assert.Equal(new[] { shield, enemy }, segments[1].Select(h => h.transform));
+
+            DirectionalLaser plain = Instantiate(Prefabs.playerLaser, Vector3.zero, Quaternion.LookRotation(Vector3.back)).GetComponent<DirectionalLaser>();
+            plain.Initialize(Prefabs.LaserSettings(Host.Enemy, 1, 20, 0), null);
+            Assert.Equal((0, 1), (plain.GetHits(3, 2).Item1.Count, plain.GetHits(4, 2).Item1.Count));
+
+            enemy.position = new Vector3(0, 0.5f, -16);
+            Assert.Single(laser.GetHits().Item2);
         }
     }
 }

@@ -60,6 +60,7 @@ namespace Tests
             LevelManager.SetDifficulty(3);
             LevelManager lm = Open(1);
             LevelManager.SetDifficulty(1);
+            lm.levels[1].waves[3].spawnIfNotClear = true;
             PlayerEntity.inst.DisableCollisions();
             Assert.Equal(new float[] { -1, 1, -1, 1, 0 }, lm.enemyInstances.Select(e => MathF.Round(e.transform.position.x)));
             Assert.InRange(lm.enemyInstances[4].transform.position.z, -15.5f, -14.5f);
@@ -224,6 +225,11 @@ namespace Tests
             Assert.Equal("None", pickUp.sprite.name);
             Assert.Equal(S.Order, player.state);
             Assert.True(Time.timeScale == 1 && InputOn && player.GetComponent<Collider>().enabled);
+
+            lm.StartLevel(3, true);
+            lm.ResetLevel();
+            lm.StartLevel(3, true);
+            Assert.Equal(4, lm.levelObjectInstances.Count);
         }
 
         [Fact]

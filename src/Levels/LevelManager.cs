@@ -472,6 +472,16 @@ namespace Levels
                 enemyProjectiles.RemoveAt(0);
             }
 
+            while (levelObjectInstances.Count > 0)
+            {
+                if (levelObjectInstances[0] != null && levelObjectInstances[0].gameObject != null)
+                {
+                    Destroy(levelObjectInstances[0].gameObject);
+                }
+
+                levelObjectInstances.RemoveAt(0);
+            }
+
             PickUpManager.inst.Clear();
 
             StateManager.inst.Reset(GameEntity.State.Order);
@@ -758,7 +768,7 @@ namespace Levels
 
         IEnumerator _SpawnNextWave()
         {
-            if (!levels[currentLevel].waves[currentWave].spawnIfNotClear)
+            if (!levels[currentLevel].waves[currentWave].spawnIfNotClear || currentWave == levels[currentLevel].waves.Count - 1)
             {
                 while (enemyInstances.Count > 0)
                 {

@@ -79,7 +79,7 @@ namespace Levels
 
         public void SetTransitionStart(bool startWithChaos)
         {
-            _transitionProgress = startWithChaos ? 0 : 5;
+            TransitionProgress = startWithChaos ? 0 : _transitionThreshold;
         }
         
         public void SetTransitionDuration(float transitionDuration)
@@ -106,6 +106,7 @@ namespace Levels
             else StateProgress = 0;
 
             _transitionStatus = Transition.Inactive;
+            _reversed = false;
         }
 
         public void SetTransitionMaps(Texture2D mainTransition, Texture2D alternateTransition = null)
@@ -176,7 +177,7 @@ namespace Levels
                 if(_transitionStatus == Transition.Order && texColor.b < .9f)
                     texColor.r = 1 - texColor.r;
 
-                progress = texColor.r * _transitionThreshold + Mathf.Min(TransitionProgress, 5) - 0.0001f;
+                progress = texColor.r * _transitionThreshold + Mathf.Min(TransitionProgress, _transitionThreshold) - 0.0001f;
             }
 
             GameEntity.State currentState = GameEntity.State.Chaos;
@@ -198,6 +199,7 @@ namespace Levels
             else if (inst != this)
             {
                 Destroy(gameObject);
+                return;
             }
             
             // Init values

@@ -66,6 +66,7 @@ namespace Game.Effects
             markerZ1.localPosition = new Vector3(-1 * markerZbase.x, markerZbase.y, markerZbase.z);
             markerZ2.localPosition = markerZbase;
             markerX.localPosition = markerXbase;
+            markerX.localScale = new Vector3(1, markerX.localScale.y, markerX.localScale.z);
         }
 
         void Update()

@@ -225,7 +225,7 @@ namespace Game.Abilities.Lasers
             if (_settings.blockMode == LaserSettings.BlockMode.unblockable)
             {
                 float distance = float.IsNaN(dist) ? _settings.length : dist;
-                Vector3 origin = transform.position;
+                Vector3 origin = transform.position + transform.forward * (float.IsNaN(startDist) ? 0 : startDist);
             
                 Vector3 target = transform.position + (transform.forward * distance);
             
@@ -514,7 +514,7 @@ namespace Game.Abilities.Lasers
                 timer -= Time.deltaTime;
                 totalDist = _settings.length * (_settings.buildupDuration - timer) / _settings.buildupDuration;                
                 HandleHits(totalDist);
-                UpdateLineEffect();
+                UpdateLineEffect(totalDist);
                 yield return null;
             }
             
@@ -537,7 +537,7 @@ namespace Game.Abilities.Lasers
                 currentStart = _settings.length * (_settings.decayDuration - timer) / _settings.decayDuration;
                 if (currentStart > totalDist) currentStart = totalDist;
                 HandleHits(totalDist, currentStart);
-                UpdateLineEffect();
+                UpdateLineEffect(totalDist, currentStart);
                 yield return null;
             }
 
@@ -704,7 +704,7 @@ namespace Game.Abilities.Lasers
             if (!float.IsNaN(startDist))
                 position += transform.forward * startDist;
             
-            var distToTravel = float.IsNaN(dist) ? _settings.length : dist;
+            var distToTravel = (float.IsNaN(dist) ? _settings.length : dist) - (float.IsNaN(startDist) ? 0 : startDist);
             
             if (_settings.blockMode >= LaserSettings.BlockMode.blockable)
             {
@@ -747,6 +747,7 @@ namespace Game.Abilities.Lasers
                                 j + 1,
                                 localHits.Count - (j + 1)
                             );
+                            foundAll = true;
                         }
                         else
                             foundAll = false;
@@ -758,7 +759,7 @@ namespace Game.Abilities.Lasers
                         localHits.Insert(0, toAppend);
                     }
                     
-                    distToTravel -= Vector3.Distance(localHits[0].point, localHits.Last().point);
+                    distToTravel -= Vector3.Distance(bouncePosition, localHits.Last().point);
                     
                     hitList.Add(localHits);
                     hits.AddRange(localHits);
@@ -778,7 +779,7 @@ namespace Game.Abilities.Lasers
             var foundHits = new List<RaycastHit>(Physics.RaycastAll(
                 position,
                 transform.forward,
-                float.IsNaN(dist) ? _settings.length : dist,
+                distToTravel,
                 _settings.targetLayers
             ));
             return (foundHits, new List<List<RaycastHit>>{foundHits});

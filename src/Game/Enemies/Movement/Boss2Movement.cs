@@ -30,7 +30,7 @@ namespace Game.Enemies.Movement
         
         private Vector3 Interpolate(Vector3 a, Vector3 b, float speed)
         {
-            return a + (b - a).normalized * (speed * Time.deltaTime);
+            return Vector3.MoveTowards(a, b, speed * Time.deltaTime);
         }
         
         void Start()

@@ -62,7 +62,7 @@ namespace Game.Enemies.Types.Bosses.Boss2
 
         protected override void ChaosBehavior()
         {
-            StartCoroutine(OrderAttackPattern());
+            StartCoroutine(ChaosAttackPattern());
         }
 
         private IEnumerator ChaosAttackPattern()
