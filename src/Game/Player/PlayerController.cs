@@ -451,7 +451,7 @@ namespace Game.Player
         {
             GameObject go = gameObject;
             int prevLayer = go.layer;
-            go.layer = 15;
+            go.layer = (int)AbilityUtility.HitLayer.Invincible;
             
             yield return new WaitForSeconds(timer);
             

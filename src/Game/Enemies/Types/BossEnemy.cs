@@ -150,7 +150,7 @@
             {
                 GameObject go = gameObject;
                 int prevLayer = go.layer;
-                go.layer = 15;
+                go.layer = (int)AbilityUtility.HitLayer.Invincible;
             
                 yield return new WaitForSeconds(timer);
             
