@@ -281,11 +281,11 @@ namespace Levels
                 case ProgressionCounterMode.wave:
                     if (currentWave < 0 || currentLevel < 0)
                         return 1;
-                    return (float)currentWave / (float)levels[currentLevel].waves.Count;
+                    return (float)currentWave / levels[currentLevel].waves.Count;
                 case ProgressionCounterMode.enemyCount:
-                    return (float)killCount / (float)totalEnemyCount;
+                    return (float)killCount / totalEnemyCount;
                 case ProgressionCounterMode.enemyHP:
-                    return 1 - ((float)remainingEnemyHP / (float)totalEnemyHP); // Total HP of enemies - Damage done = Rhp of levvel left; (Rhp of level left) / (total HP) = 1 - (remaining ... / total ...)
+                    return 1 - ((float)remainingEnemyHP / totalEnemyHP); // Total HP of enemies - Damage done = Rhp of levvel left; (Rhp of level left) / (total HP) = 1 - (remaining ... / total ...)
                 default:
                     return 1;
             }
@@ -578,7 +578,7 @@ namespace Levels
                     for (int j = 0; j < count; j++)
                     {
                         Vector3 position = new Vector3((j % (pack.packSize + 1)) * pack.enemySize.x, 0,
-                                                       (int)(j / (pack.packSize + 1)) * pack.enemySize.z);
+                                                       j / (pack.packSize + 1) * pack.enemySize.z);
 
                         if (spawnEnemies)
                         {
@@ -594,7 +594,7 @@ namespace Levels
                     for (int j = 0; j < count; j++)
                     {
                         int x = j % (pack.packSize + 1);
-                        int z = (int)j / (pack.packSize + 1);
+                        int z = j / (pack.packSize + 1);
 
                         if (x == 0 || x == pack.packSize ||
                             z == 0 || z == pack.packSize)
@@ -619,7 +619,7 @@ namespace Levels
                     for (int j = 0; j < count; j++)
                     {
                         int x = j % (pack.packSize + 1);
-                        int z = (int)j / (pack.packSize + 1);
+                        int z = j / (pack.packSize + 1);
 
                         Vector3 position = new Vector3(x * pack.enemySize.x, 0, z * pack.enemySize.z);
                         float R = ((pack.packSize + .5f) / 2) * Mathf.Min(pack.enemySize.x, pack.enemySize.z);
@@ -643,7 +643,7 @@ namespace Levels
                     for (int j = 0; j < count; j++)
                     {
                         int x = j % (pack.packSize + 1);
-                        int z = (int)j / (pack.packSize + 1);
+                        int z = j / (pack.packSize + 1);
 
                         Vector3 position = new Vector3(x * pack.enemySize.x, 0, z * pack.enemySize.z);
                         float R = (pack.packSize / 2f) * Mathf.Min(pack.enemySize.x, pack.enemySize.z);
@@ -668,7 +668,7 @@ namespace Levels
                     for (int j = 0; j < count; j++)
                     {
                         int x = j % (pack.packSize + 1);
-                        int z = (int)j / (pack.packSize + 1);
+                        int z = j / (pack.packSize + 1);
 
                         if (x == z || x == pack.packSize - z)
                         {
@@ -740,7 +740,7 @@ namespace Levels
                 currentRunners--;
 
             /// <summary> Handle enraging </summary>
-            if (!enrageRunners && (float)currentRunners / (float)totalRunners <= enrageThreshold &&
+            if (!enrageRunners && (float)currentRunners / totalRunners <= enrageThreshold &&
                                   currentRunners >= currentWaveEnemyCount && currentRunners > 0)
             {
                 /// <summary> Enrage runners </summary>

@@ -355,7 +355,7 @@ namespace Game.Enemies.Types.Bosses.Boss2
 
         public void UpdatePhaseState(int maxHP, int currentHP) {
             Debug.Log("[Boss 2]: Took damage. Now at " + currentHP + "/" + maxHP);
-            centerCover.GetComponent<Renderer>().material.SetFloat("_damage_ratio", ((float) currentHP) / ((float) maxHP));
+            centerCover.GetComponent<Renderer>().material.SetFloat("_damage_ratio", (float) currentHP / maxHP);
 
             if(!phase2 && currentHP < maxHP / 2f) {
                 centerCover.gameObject.SetActive(false);
