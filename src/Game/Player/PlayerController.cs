@@ -470,8 +470,8 @@ namespace Game.Player
 
         private void Move(InputAction.CallbackContext ctx)
         {
-            Vector2 tmp = ctx.ReadValue<Vector2>();
-            Vector3 movement = new Vector3(tmp.x, 0, tmp.y);
+            Vector2 input = ctx.ReadValue<Vector2>();
+            Vector3 movement = new Vector3(input.x, 0, input.y);
             _rb.velocity = movement * _activeMoveSpeed; 
         }
 
