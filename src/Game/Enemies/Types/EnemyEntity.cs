@@ -117,11 +117,11 @@ namespace Game.Enemies.Types
 
         public virtual void OnDeath()
         {
-            Transform ode = transform.Find("OnDeathEffect");
-            if (ode != null)
+            Transform onDeathEffect = transform.Find("OnDeathEffect");
+            if (onDeathEffect != null)
             {
-                ode.parent = null;
-                ode.GetComponent<ParticleSystem>().Play();
+                onDeathEffect.parent = null;
+                onDeathEffect.GetComponent<ParticleSystem>().Play();
             }
 
             Levels.LevelManager.inst.EnemyDestroyed(this);
