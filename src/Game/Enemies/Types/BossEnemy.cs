@@ -178,11 +178,11 @@
                     int evenBullets = totalBullets % 2 == 1 ? totalBullets - 1 : totalBullets;
                     
                     float totalGapAngle = 120;
-                    float corners = totalGapAngle/evenBullets;
+                    float gapAngle = totalGapAngle/evenBullets;
                     
                     for (int i = 0; i < totalBullets; i++)
                     {
-                        Quaternion rotation = Quaternion.Euler(0, -totalGapAngle/2 + corners * i + (totalBullets == evenBullets? corners/2 : 0), 0);
+                        Quaternion rotation = Quaternion.Euler(0, -totalGapAngle/2 + gapAngle * i + (totalBullets == evenBullets? gapAngle/2 : 0), 0);
                         SpawnBullet(rotation * playerDirectionToDef);
                     }
 
