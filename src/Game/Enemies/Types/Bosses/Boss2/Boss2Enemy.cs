@@ -156,7 +156,7 @@ namespace Game.Enemies.Types.Bosses.Boss2
         {
             // This seems to be needed to avoid the Boss transitioning before its actually in place
             yield return null;
-            State _state = State.Chaos;
+            State nextState = State.Chaos;
             
             while (true) {
                 
@@ -178,11 +178,11 @@ namespace Game.Enemies.Types.Bosses.Boss2
                 yield return new WaitUntil(() => goalReached);
 
                 goalReached = false;
-                StateManager.inst.TriggerTransitionTo(_state);
+                StateManager.inst.TriggerTransitionTo(nextState);
                 StateManager.inst.Unpause();
 
                 // swap to the opposite state
-                _state = (State) ((int) _state ^ 1);
+                nextState = (State) ((int) nextState ^ 1);
             }
         }
 
@@ -288,32 +288,32 @@ namespace Game.Enemies.Types.Bosses.Boss2
                 // half of the pillars fire one direction, the other half fires another
                 case 1: // two cross pattern
                     // pick a random cardinal direction
-                    int tempD = Random.Range(0, 4) * 2;
+                    int firstDir = Random.Range(0, 4) * 2;
                     // pick a second direction, which must be different from the first
-                    int tempIntercard = 0;
+                    int secondDir = 0;
                     do {
-                        tempIntercard = Random.Range(0, 4) * 2;
+                        secondDir = Random.Range(0, 4) * 2;
                     }
-                    while (tempIntercard == tempD);
+                    while (secondDir == firstDir);
 
                     // pick which pillars share the first direction
                     if (Random.value <= 0.5f) {
                         // first direction
-                        if (pillars.Count > 0) pillars[0]?.Fire(tempD, medDist);
-                        if (pillars.Count > 1) pillars[1]?.Fire(tempD, medDist);
+                        if (pillars.Count > 0) pillars[0]?.Fire(firstDir, medDist);
+                        if (pillars.Count > 1) pillars[1]?.Fire(firstDir, medDist);
 
                         // second direction
-                        if (pillars.Count > 2) pillars[2]?.Fire(tempIntercard, medDist);
-                        if (pillars.Count > 3) pillars[3]?.Fire(tempIntercard, medDist);
+                        if (pillars.Count > 2) pillars[2]?.Fire(secondDir, medDist);
+                        if (pillars.Count > 3) pillars[3]?.Fire(secondDir, medDist);
                     }
                     else {
                         // first direction
-                        if (pillars.Count > 0) pillars[0]?.Fire(tempD, medDist);
-                        if (pillars.Count > 3) pillars[3]?.Fire(tempD, medDist);
+                        if (pillars.Count > 0) pillars[0]?.Fire(firstDir, medDist);
+                        if (pillars.Count > 3) pillars[3]?.Fire(firstDir, medDist);
 
                         // second direction
-                        if (pillars.Count > 1) pillars[1]?.Fire(tempIntercard, medDist);
-                        if (pillars.Count > 2) pillars[2]?.Fire(tempIntercard, medDist);
+                        if (pillars.Count > 1) pillars[1]?.Fire(secondDir, medDist);
+                        if (pillars.Count > 2) pillars[2]?.Fire(secondDir, medDist);
                     }
 
                     break;
