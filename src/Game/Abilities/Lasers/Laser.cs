@@ -725,7 +725,7 @@ namespace Game.Abilities.Lasers
                         bouncePosition,
                         bounceDir,
                         distToTravel,
-                        bounce > 0 && parriedByShield ? (int)_settings.reflectionLayers : (int)_settings.targetLayers
+                        bounce > 0 && parriedByShield ? _settings.reflectionLayers : _settings.targetLayers
                     ));
                     localHits.Sort(CompareHitDistances);
 
